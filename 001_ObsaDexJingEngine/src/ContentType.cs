@@ -1,0 +1,7 @@
+namespace ObsaDex.Jing.Engine
+{
+	public enum ContentType
+	{
+		None, Image, Video
+	}
+}

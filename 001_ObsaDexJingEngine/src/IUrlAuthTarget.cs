@@ -1,0 +1,8 @@
+namespace ObsaDex.Jing.Engine
+{
+    public interface IUrlAuthTarget : ICustomAccountSettingsTarget
+	{
+		void GetUrlForAuth();
+		void GetUpdatedAuthToken();
+	}
+}

@@ -1,0 +1,42 @@
+using System.IO;
+using System;
+
+namespace ObsaDex.Jing.Engine
+{
+	public static class JingDefines
+	{
+		public static string ProductName { get { return "Jing"; } }
+
+		public static string SettingsDirectory
+		{
+			get
+			{
+				string _appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+
+				// Data for this application will be stored in: Local Settings\Application Data\ObsaDex\Jing
+				string s = string.Format("{0}\\{1}", _appDataPath, "ObsaDex\\Jing");
+
+				// Create directory if it doesn't exist
+				if (!Directory.Exists(s))
+					Directory.CreateDirectory(s);
+
+				return s;
+			}
+		}
+
+		private static string _dataStoreDirectory = string.Empty;
+		public static string DataStoreDirectory
+		{
+			get
+			{
+				if (string.IsNullOrEmpty(_dataStoreDirectory))
+				{
+					_dataStoreDirectory =
+						string.Format("{0}\\{1}", SettingsDirectory, "DataStore");
+				}
+
+				return _dataStoreDirectory;
+			}
+		}
+	}
+}
