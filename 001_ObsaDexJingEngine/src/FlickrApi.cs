@@ -56,7 +56,7 @@ namespace ObsaDex.Jing.Engine
 			return _flickr.PhotosGetInfo( photoId );
 		}
 
-		public string Flickr_UploadPicture( Stream stream, string title, string description, string tags, int isPublic, int isFamily, int isFriend, ContentType contentType,
+		public string Flickr_UploadPicture( Stream stream, string title, string description, string tags, int isPublic, int isFamily, int isFriend, FlickrNet.ContentType contentType,
 			SafetyLevel safetyLevel, FlickrNet.HiddenFromSearch hiddenFromSearch )
 		{
 			return _flickr.UploadPicture( stream, title, description, tags, isPublic, isFamily, isFriend, contentType, safetyLevel, hiddenFromSearch );

@@ -298,7 +298,7 @@ namespace ObsaDex.Jing.Engine
 			string fullPath = document.FullPathToMediaFile;
 			// The quotes keep the two words together as a single Flickr tag.
 			string tags = "\"Jing Project\"";
-			ContentType contentType = ContentType.Screenshot;
+			FlickrNet.ContentType contentType = FlickrNet.ContentType.Screenshot;
 			bool isPublic = _credentials.IsPublic;
 			bool isFamily = _credentials.IsFamily;
 			bool isFriend = _credentials.IsFriend;

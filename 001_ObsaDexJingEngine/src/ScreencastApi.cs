@@ -119,7 +119,7 @@ namespace ObsaDex.Jing.Engine
 		/// </summary>
 		public UserInfo User_GetInfo(AccountIdentifier accountId, string authCode)
 		{
-			return ObsaDex.Screencast.Api.User.GetInfo(accountId, authCode);
+			return ObsaDex.Screencast.Api.User.User.GetInfo(accountId, authCode);
 		}
 
 		public string MediaGroup_Create(string title, string description, string authCode)
@@ -165,7 +165,7 @@ namespace ObsaDex.Jing.Engine
 
 		public IList<Country> Admin_Account_GetCountryList(string authCode)
 		{
-			return ObsaDex.Screencast.Api.Admin.Account.GetCountryList(authCode);
+			return ObsaDex.Screencast.Api.Admin.Account.Account.GetCountryList(authCode);
 		}
 
 		public string Admin_Notify_SendActivateEmail(string userName, string authCode)
@@ -179,7 +179,7 @@ namespace ObsaDex.Jing.Engine
 		/// </summary>
 		public string Auth_GetCode(string userName, string password, PasswordEncryption encryptType)
 		{
-			return ObsaDex.Screencast.Api.Auth.GetCode(userName, password, encryptType);
+			return ObsaDex.Screencast.Api.Auth.Auth.GetCode(userName, password, encryptType);
 		}
 
 		/// <summary>
@@ -192,7 +192,7 @@ namespace ObsaDex.Jing.Engine
 
 		public CheckCodeInfo Auth_CheckCode(string authCode)
 		{
-			return ObsaDex.Screencast.Api.Auth.CheckCode(authCode);
+			return ObsaDex.Screencast.Api.Auth.Auth.CheckCode(authCode);
 		}
 
 	}

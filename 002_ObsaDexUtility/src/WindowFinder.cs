@@ -35,6 +35,17 @@ namespace ObsaDex.Utility
         /// </summary>
         private long _memorySize;
 
+        /// <summary>
+        /// Allocates the native window list and counts its size as GC memory pressure, which
+        /// Dispose removes again.
+        /// </summary>
+        public unsafe WindowFinder()
+        {
+            _pWndList = new WindowListHandle();
+            _memorySize = sizeof(CWndList);
+            GC.AddMemoryPressure(_memorySize);
+        }
+
         private void ReleaseMemoryPressure()
         {
             GC.RemoveMemoryPressure(_memorySize);
