@@ -35,6 +35,10 @@ namespace ObsaDex.Jing.Engine
 						string.Format("{0}\\{1}", SettingsDirectory, "DataStore");
 				}
 
+				// Create directory if it doesn't exist
+				if (!Directory.Exists(_dataStoreDirectory))
+					Directory.CreateDirectory(_dataStoreDirectory);
+
 				return _dataStoreDirectory;
 			}
 		}

@@ -107,7 +107,7 @@ namespace ObsaDex.Jing.Engine
 			this._fileApi.File_Copy(document.FullPathToMediaFile, fullPath);
 			progressEvent.BytesTransfered = size; 
 			OnProgressChanged(progressEvent);
-			return document.MediaIdOnServer;
+			return fullPath;
 		}
 
 		public string GetUrl(IContentDocument document)

@@ -72,6 +72,15 @@ namespace ObsaDex.Jing.Engine
 		}
 
 		/// <summary>
+		/// The update information from the last CheckForUpdates; its UpdateType tells whether the
+		/// update is required.
+		/// </summary>
+		public UpdateInfo UpdateInformation
+		{
+			get { return _updateInfo; }
+		}
+
+		/// <summary>
 		/// Current version as a string.
 		/// </summary>
 		/// <returns>Version number.</returns>
@@ -251,6 +260,7 @@ namespace ObsaDex.Jing.Engine
 			}
 			// Make a unique filename and download to the temp folder;
 			string filePath = Path.GetTempPath() + "JingSetup" + _updateInfo.Version + ".exe";
+			_updateStatus = UpdateDownloadStatus.Downloading;
 			_downloadWorker.DownloadFileAsync( new Uri( _updateInfo.Url ), filePath, filePath );
 		}
 

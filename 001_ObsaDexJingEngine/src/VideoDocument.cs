@@ -31,6 +31,8 @@ namespace ObsaDex.Jing.Engine
 		public override IContentDocument Clone()
 		{
 			VideoDocument _clone = new VideoDocument();
+			// Create the Temp directory if it doesn't exist, as SettingsDirectory does for itself
+			System.IO.Directory.CreateDirectory(JingDefines.SettingsDirectory + "\\Temp");
 			_clone.FullPathToMediaFile =
 				JingDefines.SettingsDirectory + "\\Temp\\" + _clone.MediaIdInDataStore + _clone._mediaFileExtension;
 			_fileApi.File_Copy(this.FullPathToMediaFile, _clone.FullPathToMediaFile);
