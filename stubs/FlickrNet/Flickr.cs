@@ -19,6 +19,7 @@ namespace FlickrNet
 		private class StoredPhoto
 		{
 			public PhotoInfo Info;
+			public string Title;
 			public string Tags;
 			public int IsPublic, IsFamily, IsFriend;
 			public byte[] Data;
@@ -146,10 +147,10 @@ namespace FlickrNet
 				{
 					Info = new PhotoInfo
 					{
-						Title = title,
 						WebUrl = PhotoPageAddress + Account.Username + "/" + id + "/",
 						MediumUrl = ImageAddress + id + "_" + secret + ".jpg"
 					},
+					Title = title,
 					Tags = tags,
 					IsPublic = isPublic,
 					IsFamily = isFamily,

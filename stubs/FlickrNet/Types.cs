@@ -39,7 +39,6 @@ namespace FlickrNet
 
 	public class PhotoInfo
 	{
-		public string Title;
 		public string WebUrl;
 		public string MediumUrl;
 	}

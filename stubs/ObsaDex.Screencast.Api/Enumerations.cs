@@ -6,7 +6,6 @@ namespace ObsaDex.Screencast.Api.Enumerations
 {
 	public enum PrivacyLevel
 	{
-		Private,
 		Public
 	}
 

@@ -9,11 +9,6 @@ namespace ObsaDex.Screencast.Api.Admin.Account
 	public class Country
 	{
 		public string Name;
-
-		public override string ToString()
-		{
-			return Name;
-		}
 	}
 
 	public static class Account

@@ -8,8 +8,6 @@ namespace ObsaDex.Screencast.Api.MediaSet
 {
 	public class MediaSetInfo
 	{
-		public string MediaSetId;
-		public string Title;
 		public string DefaultMediaId;
 	}
 
@@ -71,7 +69,7 @@ namespace ObsaDex.Screencast.Api.MediaSet
 
 		private static MediaSetInfo InfoOf( SetRecord set )
 		{
-			return new MediaSetInfo { MediaSetId = set.Id, Title = set.Title, DefaultMediaId = set.DefaultMediaId };
+			return new MediaSetInfo { DefaultMediaId = set.DefaultMediaId };
 		}
 
 		/// <summary>
