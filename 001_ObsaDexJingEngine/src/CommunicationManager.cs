@@ -72,7 +72,8 @@ namespace ObsaDex.Jing.Engine
 			new System.ComponentModel.BackgroundWorker();
 		/// <summary>
 		/// Set by CancelUpload and consumed by the next progress report, which clears it again, so
-		/// one request cancels at most one transfer.
+		/// one request cancels at most one transfer. Each share clears it as its work starts, so
+		/// a request left over from an earlier share cancels nothing.
 		/// </summary>
 		private bool _cancelCurrentUpload = false;
 		private bool _isSharingEnabled = true;
@@ -301,6 +302,7 @@ namespace ObsaDex.Jing.Engine
 		{
 			ShareInfo shareInfo = e.Argument as ShareInfo;
 			IContentDocument document = shareInfo.document;
+			_cancelCurrentUpload = false;
 
 			try
 			{

@@ -172,9 +172,8 @@ namespace ObsaDex.Jing.Engine
 				return _credentials;
 			}
 			// Moves the token-changed handler from the old credentials to the new ones, so only
-			// the current credentials drive the client. Null or non-Flickr values are ignored. The
-			// swap itself does not push the new token to the client; that happens on the next
-			// token change.
+			// the current credentials drive the client, and pushes their token to the client. Null
+			// or non-Flickr values are ignored.
 			set
 			{
 				FlickrCredentials flickrCredentials = value as FlickrCredentials;
@@ -184,6 +183,7 @@ namespace ObsaDex.Jing.Engine
 					_credentials.AuthTokenChangedEvent -= OnAuthTokenChanged;
 					flickrCredentials.AuthTokenChangedEvent += OnAuthTokenChanged;
 					_credentials = flickrCredentials;
+					_flickrApi.SetAuthToken( _credentials.AuthToken );
 				}
 			}
 		}

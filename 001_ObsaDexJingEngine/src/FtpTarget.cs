@@ -120,6 +120,7 @@ namespace ObsaDex.Jing.Engine
 			{
 				if (ex.ReplyCode == 550)
 					throw new MediaNotFoundException("", ex);
+				throw;
 			}
 			catch (FtpIOException ex)
 			{
@@ -156,6 +157,8 @@ namespace ObsaDex.Jing.Engine
 				{
 					if (ex.ReplyCode == 550)
 						isMediaOnServer = false;
+					else
+						throw;
 				}
 			}
 			catch (FtpIOException ex)

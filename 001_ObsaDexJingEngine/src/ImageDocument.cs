@@ -90,7 +90,9 @@ namespace ObsaDex.Jing.Engine
 					}
 				}
 				catch (Exception)
-				{ }
+				{
+					throw;
+				}
 			}
 			get
 			{
@@ -110,8 +112,9 @@ namespace ObsaDex.Jing.Engine
 								imageStream.Close();
 							}
 						}
-						catch(Exception)
+						catch(Exception ex)
 						{
+							throw new MediaNotFoundException("The image in this ContentDocument could not be read", ex);
 						}
 					}
 					else

@@ -59,9 +59,9 @@ namespace ObsaDex.Jing.Engine
 		/// </summary>
 		private void ValidateCanAccessTarget()
 		{
-			// An existing auth code is checked with the server. An invalid code is only cleared,
-			// so this call returns normally with an empty code, and only a later call takes the
-			// password branch.
+			// An existing auth code is checked with the server. An invalid code is cleared, and a
+			// new one is obtained at once when a login and password are there; without them this
+			// call returns normally with an empty code.
 			if (!string.IsNullOrEmpty(_credentials.authCode))
 			{
 				try
@@ -69,8 +69,12 @@ namespace ObsaDex.Jing.Engine
 					CheckCodeInfo result = _shareApi.Auth_CheckCode(_credentials.authCode);
 					if (!result.IsValid)
 					{
-						// the authcode needs to be replaced, we will try our username/password later.
+						// the authcode needs to be replaced, we try our username/password now.
 						_credentials.authCode = string.Empty;
+						if (!string.IsNullOrEmpty(_credentials.LoginToAttempt) && !string.IsNullOrEmpty(_credentials.PasswordToAttempt))
+						{
+							ValidateCanAccessTarget();
+						}
 					}
 				}
 				catch (ScreencastException ex)
@@ -201,11 +205,11 @@ namespace ObsaDex.Jing.Engine
                 {
                     throw new MediaNotFoundException("Media set was not found");
                 }
+                throw;
             }
 
             // A NoMediaSet error and a false result both become MediaNotFoundException. Other
-            // service errors are caught too, and since wasDeleted stays false, they are reported
-            // the same way.
+            // service errors reach the caller as they are.
             if (!wasDeleted)
             {
                 throw new MediaNotFoundException("Media set was not found");

@@ -63,6 +63,14 @@ namespace ObsaDex.Tests
 			target.DeleteMedia( photoId );
 			Assert.False( target.IsMediaOnServer( photoId ) );
 			Assert.Throws<MediaNotFoundException>( () => target.DeleteMedia( photoId ) );
+
+			// Credentials assigned with a stored token authorize the target's client too.
+			photoId = service.UploadPicture( new MemoryStream( new byte[ 20000 ] ), "shot", "", "", 1, 0, 0,
+				FlickrNet.ContentType.Screenshot, SafetyLevel.None, HiddenFromSearch.None );
+			FlickrTarget restored = new FlickrTarget( new FlickrApi() );
+			restored.Credentials = new FlickrCredentials { AuthToken = service.AuthToken };
+			restored.DeleteMedia( photoId );
+			Assert.False( target.IsMediaOnServer( photoId ) );
 		}
 	}
 }

@@ -78,6 +78,31 @@ namespace ObsaDex.Tests
 			Assert.Throws<MediaNotFoundException>( () => target.DeleteMedia( "shot.png" ) );
 		}
 
+		/// <summary>
+		/// A server that takes the login and answers every file command with 450, file busy.
+		/// </summary>
+		private class BusyServer : IFtpClient
+		{
+			public event FileTransferStatusEventHandler FileTransferStatus { add { } remove { } }
+			public bool Connected { get { return false; } }
+			public void Connect( string serverName, uint port ) { }
+			public void Login( string userName, string password ) { }
+			public void ChangeCurrentFolder( string folder ) { }
+			public void DeleteFile( string fileName ) { throw new WrappedFtpReplyException( "busy", 450 ); }
+			public void Disconnect() { }
+			public string SendCustomCommand( string command ) { throw new WrappedFtpReplyException( "busy", 450 ); }
+			public void SendFile( string localFullPathToFile, string remoteFileName ) { }
+			public void Abort() { }
+		}
+
+		[Fact]
+		public void RefusedDeleteIsNotTakenForDone()
+		{
+			FtpTarget target = new FtpTarget( new BusyServer() );
+			target.Credentials = Credentials( FtpServer.Password );
+			Assert.Equal( 450, Assert.Throws<WrappedFtpReplyException>( () => target.DeleteMedia( "shot.png" ) ).ReplyCode );
+		}
+
 		private ObsaDex.Jing.Engine.FtpClient LoggedIn()
 		{
 			ObsaDex.Jing.Engine.FtpClient client = new ObsaDex.Jing.Engine.FtpClient();

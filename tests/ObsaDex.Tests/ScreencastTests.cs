@@ -78,6 +78,13 @@ namespace ObsaDex.Tests
 			manager.ValidateCredentials( ShareTargetType.Screencast );
 			Assert.Equal( string.Empty, credentials.authCode );
 			Assert.False( manager.HasJingAccount );
+
+			// With a login and password at hand, the invalid code is replaced at once.
+			credentials = Login( CreateAccount( manager ), Password );
+			credentials.authCode = "expired-code";
+			manager.SetCredentials( ShareTargetType.Screencast, credentials );
+			manager.ValidateCredentials( ShareTargetType.Screencast );
+			Assert.True( ObsaDex.Screencast.Api.Auth.Auth.CheckCode( credentials.authCode ).IsValid );
 		}
 
 		[Fact]
