@@ -579,7 +579,7 @@ namespace ObsaDex.Jing.Engine
 					// 0.
 					int.TryParse(width.Value, out intWidth) ;
 					int.TryParse(height.Value, out intHeight);
-					_size = new System.Windows.Size((double)intWidth, (double)intHeight);
+					_size = new System.Windows.Size(intWidth, intHeight);
 				}
 			}
 		}

@@ -257,10 +257,10 @@ namespace ObsaDex.Jing.Engine
 
 			bool canReadAndWrite = false;
 			//generate a file name
-			string unqiueTestFileName = Guid.NewGuid().ToString() + ".test";
+			string uniqueTestFileName = Guid.NewGuid().ToString() + ".test";
 			// A GUID name with a ".test" extension does not collide with captured media, so the
 			// probe never overwrites or removes a real file.
-			string absoluteFilePath = _credentials.OutputDirectory + unqiueTestFileName;
+			string absoluteFilePath = _credentials.OutputDirectory + uniqueTestFileName;
 
 			// The using block disposes whatever File_Create returns right away, closing the handle
 			// so the probe can be deleted next.
@@ -281,7 +281,7 @@ namespace ObsaDex.Jing.Engine
 					// directory.
 					_fileApi.File_Delete( absoluteFilePath );
 					// retest for general info logging's sake
-					canReadAndWrite |= !_fileApi.File_Exists( absoluteFilePath ); ;
+					canReadAndWrite |= !_fileApi.File_Exists( absoluteFilePath );
 				}
 			}
 			catch( IOException e )

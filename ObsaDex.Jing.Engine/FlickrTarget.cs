@@ -61,8 +61,8 @@ namespace ObsaDex.Jing.Engine
 		{
 			// The byte count comes from the library and the total from _documentLength. For a
 			// 5000-byte document, a library report of 2500 becomes 2500 of 5000.
-			TransferProgressEventArgs saveFormatArgs = new TransferProgressEventArgs( e.Bytes, _documentLength );
-			OnProgressChanged( saveFormatArgs );
+			TransferProgressEventArgs progressArgs = new TransferProgressEventArgs( e.Bytes, _documentLength );
+			OnProgressChanged( progressArgs );
 		}
 		#endregion
 
@@ -313,8 +313,8 @@ namespace ObsaDex.Jing.Engine
 			{
 				int documentLength = ( int )document.MediaStream.Length;
 				_documentLength = documentLength;
-				TransferProgressEventArgs saveFormatArgs = new TransferProgressEventArgs( 0, documentLength );
-				OnProgressChanged( saveFormatArgs );
+				TransferProgressEventArgs progressArgs = new TransferProgressEventArgs( 0, documentLength );
+				OnProgressChanged( progressArgs );
 
 				int isPublicInt = isPublic ? 1 : 0;
 				int isFamilyInt = isFamily ? 1 : 0;
@@ -332,8 +332,8 @@ namespace ObsaDex.Jing.Engine
 
 
 				//post-upload triggers progress==100%
-				saveFormatArgs.BytesTransfered = documentLength;
-				OnProgressChanged( saveFormatArgs );
+				progressArgs.BytesTransfered = documentLength;
+				OnProgressChanged( progressArgs );
 			}
 			catch( FlickrNet.FlickrWebException e )
 			{

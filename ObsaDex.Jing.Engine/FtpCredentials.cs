@@ -223,13 +223,11 @@ namespace ObsaDex.Jing.Engine
 			}
 			set
 			{
-				Dictionary<ContentType, string> temp = value;
-
-				if ((temp != null) &&
-					(temp.ContainsKey(ContentType.Image)) &&
-					(temp.ContainsKey(ContentType.Video)))
+				if ((value != null) &&
+					(value.ContainsKey(ContentType.Image)) &&
+					(value.ContainsKey(ContentType.Video)))
 				{
-					_embedShareTextDictionary = temp;
+					_embedShareTextDictionary = value;
 				}
 			}
 		}

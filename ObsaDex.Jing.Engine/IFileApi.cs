@@ -21,6 +21,6 @@ namespace ObsaDex.Jing.Engine
 
 		DateTime File_CreateDate( string path );
 
-		bool Directory_Exists( string p );
+		bool Directory_Exists( string directory );
 	}
 }

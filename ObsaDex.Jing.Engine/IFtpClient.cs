@@ -7,7 +7,7 @@ namespace ObsaDex.Jing.Engine
 		void Connect( string serverName, uint port );
 		void Login( string userName, string password );
 		void ChangeCurrentFolder( string folder );
-		void DeleteFile( string _fileName );
+		void DeleteFile( string fileName );
 		void Disconnect();
 		string SendCustomCommand( string command );
 		void SendFile( string localFullPathToFile, string remoteFileName );

@@ -11,16 +11,16 @@ namespace ObsaDex.Jing.Engine
 		{
 			get
 			{
-				string _appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+				string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
 				// Data for this application will be stored in: Local Settings\Application Data\ObsaDex\Jing
-				string s = string.Format("{0}\\{1}", _appDataPath, "ObsaDex\\Jing");
+				string settingsDirectory = string.Format("{0}\\{1}", appDataPath, "ObsaDex\\Jing");
 
 				// Create directory if it doesn't exist
-				if (!Directory.Exists(s))
-					Directory.CreateDirectory(s);
+				if (!Directory.Exists(settingsDirectory))
+					Directory.CreateDirectory(settingsDirectory);
 
-				return s;
+				return settingsDirectory;
 			}
 		}
 

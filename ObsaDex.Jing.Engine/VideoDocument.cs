@@ -30,24 +30,24 @@ namespace ObsaDex.Jing.Engine
 
 		public override IContentDocument Clone()
 		{
-			VideoDocument _clone = new VideoDocument();
+			VideoDocument clone = new VideoDocument();
 			// Create the Temp directory if it doesn't exist, as SettingsDirectory does for itself
 			System.IO.Directory.CreateDirectory(JingDefines.SettingsDirectory + "\\Temp");
-			_clone.FullPathToMediaFile =
-				JingDefines.SettingsDirectory + "\\Temp\\" + _clone.MediaIdInDataStore + _clone._mediaFileExtension;
-			_fileApi.File_Copy(this.FullPathToMediaFile, _clone.FullPathToMediaFile);
-			_clone._size = this.Size;
-			_clone._thumbnail = this.Thumbnail.Clone();
-			_clone._thumbnail.Freeze();
-			_clone.Title = this.Title;
-			_clone.ShareTarget = this.ShareTarget;
-			return _clone;
+			clone.FullPathToMediaFile =
+				JingDefines.SettingsDirectory + "\\Temp\\" + clone.MediaIdInDataStore + clone._mediaFileExtension;
+			_fileApi.File_Copy(this.FullPathToMediaFile, clone.FullPathToMediaFile);
+			clone._size = this.Size;
+			clone._thumbnail = this.Thumbnail.Clone();
+			clone._thumbnail.Freeze();
+			clone.Title = this.Title;
+			clone.ShareTarget = this.ShareTarget;
+			return clone;
 		}
 
 		public override void PersistContent()
 		{
-			string _mediaFileName = FullPathToMediaFile.Substring(FullPathToMediaFile.LastIndexOf('\\') + 1);
-			string persistPath = this.BaseDirectoryLocation + "\\" + _mediaFileName;
+			string mediaFileName = FullPathToMediaFile.Substring(FullPathToMediaFile.LastIndexOf('\\') + 1);
+			string persistPath = this.BaseDirectoryLocation + "\\" + mediaFileName;
 			if (!_fileApi.File_Exists(persistPath))
 			{
 				_fileApi.File_Move(this.FullPathToMediaFile, persistPath);
@@ -62,8 +62,7 @@ namespace ObsaDex.Jing.Engine
 			{
 				// Adding additional height to player -- This value was calculated by determining the current size of
 				// the FlashDocumentPlayer's control bar(when playing videos) and then adding that value to the height.
-				System.Windows.Size s = Size;
-				return new System.Windows.Size(s.Width, Size.Height + 18);
+				return new System.Windows.Size(Size.Width, Size.Height + 18);
 			}
 		}
 

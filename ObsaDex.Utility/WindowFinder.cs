@@ -63,7 +63,7 @@ namespace ObsaDex.Utility
                 }
                 finally
                 {
-                    ((IDisposable)_pWndList).Dispose();
+                    _pWndList.Dispose();
                 }
             }
         }
